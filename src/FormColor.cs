@@ -517,24 +517,7 @@ namespace ColorTableConverter
 				}
 
 				if(srcBmp != null){
-					
-					// 最頻値を求める
-					int maxValue = 0;
-					// Only the counts between the two end points set the scale, so brightness
-					// outside the shown range does not flatten the histogram.
-					for(int i = (int)(xMin + 0.5f) ; i < (int)(xMax + 0.5f) ; i++){
-						if(maxValue < alfa[i]){
-							maxValue = alfa[i];
-						}
-					}
-					
-					// ヒストグラムを作成
-					for(int i = 0 ; i < 256 ; i++){
-						// The Y axis points down, so the bar top is 100 minus the scaled height.
-						// The most frequent value reaches the top (0) and a count of 0 stays at
-						// the bottom (100).
-						histogramHeight[i] = (1f - ((float)alfa[i] / (float)maxValue)) * 100f;
-					}
+					setHistogramHeight(xMin , xMax);
 				}
 				// Dragging can move a point past its neighbours, so the list is re-sorted before
 				// drawing reads it in order.
@@ -790,19 +773,7 @@ namespace ColorTableConverter
 				}
 
 				if(srcBmp != null){
-					
-					// 最頻値を求める
-					int maxValue = 0;
-					for(int i = (int)(xMin + 0.5f) ; i < (int)(xMax + 0.5f) ; i++){
-						if(maxValue < alfa[i]){
-							maxValue = alfa[i];
-						}
-					}
-					
-					// ヒストグラムを作成
-					for(int i = 0 ; i < 256 ; i++){
-						histogramHeight[i] = (1f - ((float)alfa[i] / (float)maxValue)) * 100f;
-					}
+					setHistogramHeight(xMin , xMax);
 				}
 				al.Sort();
 
