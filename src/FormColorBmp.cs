@@ -13,14 +13,15 @@ namespace ColorTableConverter
 		{
 			// ガウシアンフィルタの重み　σ = 0 のときはフィルタをかけない
 			int area = 0;
+			double[,] weight = { { 1 } };
 			double sigma = (double)numericUpDownSigma.Value;
 			if(checkBoxGaussianFilter.Checked == true && sigma > 0){
 				area = (int)numericUpDownArea.Value;
-			}
-			double[,] weight = new double[area * 2 + 1 , area * 2 + 1];
-			for(int dx = -area ; dx <= area ; dx++){
-				for(int dy = -area ; dy <= area ; dy++){
-					weight[dx + area , dy + area] = Math.Exp(-(dx * dx + dy * dy) / (2 * sigma * sigma));
+				weight = new double[area * 2 + 1 , area * 2 + 1];
+				for(int dx = -area ; dx <= area ; dx++){
+					for(int dy = -area ; dy <= area ; dy++){
+						weight[dx + area , dy + area] = Math.Exp(-(dx * dx + dy * dy) / (2 * sigma * sigma));
+					}
 				}
 			}
 

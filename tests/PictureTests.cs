@@ -82,6 +82,7 @@ namespace ColorTableConverter.Tests
 			filter.Checked = true;
 			((NumericUpDown)Field("numericUpDownSigma")).Value = 0;
 			AreSame(Color.Black, Shown(main, 3, 2));
+			AreSame(Color.White, Shown(main, 2, 2));
 		}
 
 		[Test]
