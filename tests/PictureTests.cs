@@ -14,9 +14,9 @@ namespace ColorTableConverter.Tests
 	{
 		Control Field(string name) { return color.Controls[name]; }
 
-		string Open(int width)
+		string Open()
 		{
-			string name = Ramp(width);
+			string name = Ramp();
 			Menu(name, 0, "ファイル", "画像", "読み込み");
 			return name;
 		}
@@ -24,7 +24,7 @@ namespace ColorTableConverter.Tests
 		[Test]
 		public void ReadShowsPictureInTableColours()
 		{
-			Open(256);
+			Open();
 			AreSame(Color.Blue, Shown(main, 51, 1));
 			AreSame(Color.Yellow, Shown(main, 153, 1));
 
@@ -36,7 +36,7 @@ namespace ColorTableConverter.Tests
 		[Test]
 		public void DroppedFileIsShown()
 		{
-			DragEventArgs e = new DragEventArgs(new DataObject(DataFormats.FileDrop, new string[] { Ramp(256) }),
+			DragEventArgs e = new DragEventArgs(new DataObject(DataFormats.FileDrop, new string[] { Ramp() }),
 				0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
 			Raise(main, "OnDragEnter", e);
 			Assert.AreEqual(DragDropEffects.Copy, e.Effect);
@@ -52,7 +52,7 @@ namespace ColorTableConverter.Tests
 		[Test]
 		public void OriginalAndSize()
 		{
-			Open(256);
+			Open();
 			((CheckBox)Field("checkBoxOriginal")).Checked = true;
 			AreSame(Color.FromArgb(51, 51, 51), Shown(main, 51, 1));
 			((NumericUpDown)Field("numericUpDownSize")).Value = 50;
@@ -88,7 +88,7 @@ namespace ColorTableConverter.Tests
 		[Test]
 		public void HistogramCountsPixelsAndEndMarkerDrags()
 		{
-			Open(256);
+			Open();
 			int[] alfa = (int[])Field(color, "alfa");
 			Assert.AreEqual(4, alfa[0]);
 			Assert.AreEqual(4, alfa[255]);
@@ -104,13 +104,13 @@ namespace ColorTableConverter.Tests
 		[Test]
 		public void SaveAndOverwritePicture()
 		{
-			string bmp = Open(256);
+			string bmp = Open();
 			string jpg = Path.Combine(dir, "out.jpg");
 			Menu(jpg, 2, "ファイル", "画像", "保存");
 			byte[] head = File.ReadAllBytes(jpg);
 			Assert.AreEqual(new byte[] { 0xFF, 0xD8 }, new byte[] { head[0], head[1] });
 
-			Open(256);
+			Open();
 			Menu(null, 0, "ファイル", "画像", "上書き保存");
 			using(Bitmap saved = new Bitmap(bmp)){
 				Assert.AreEqual(System.Drawing.Imaging.ImageFormat.Bmp, saved.RawFormat);
@@ -128,7 +128,7 @@ namespace ColorTableConverter.Tests
 		[Test]
 		public void ClickOnPictureCopiesIt()
 		{
-			Open(256);
+			Open();
 			Raise(main.pictureBoxImage, "OnClick", EventArgs.Empty);
 			for(int i = 0; i < 10; i++){ Application.DoEvents(); Thread.Sleep(20); }
 			Process xclip = Process.Start(new ProcessStartInfo("xclip", "-selection clipboard -t TARGETS -o") {

@@ -100,11 +100,11 @@ namespace ColorTableConverter.Tests
 			return said;
 		}
 
-		// A picture of gray columns, column x in gray level x, saved as a .bmp.
-		protected string Ramp(int width)
+		// A picture of 256 gray columns, column x in gray level x, saved as a .bmp.
+		protected string Ramp()
 		{
-			Bitmap b = new Bitmap(width, 4);
-			for(int x = 0; x < width; x++)
+			Bitmap b = new Bitmap(256, 4);
+			for(int x = 0; x < 256; x++)
 				for(int y = 0; y < 4; y++)
 					b.SetPixel(x, y, Color.FromArgb(x, x, x));
 			string name = Path.Combine(dir, "ramp.bmp");
