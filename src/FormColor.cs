@@ -380,15 +380,18 @@ namespace ColorTableConverter
 			progressBar1.Show();
 
 			// 明るさを取得
-			resizedBmp = new Bitmap((int)((double)srcBmp.Width * (double)numericUpDownSize.Value / 100.0 + 0.5) ,
-				(int)((double)srcBmp.Height * (double)numericUpDownSize.Value / 100.0 + 0.5));
+			resizedBmp = new Bitmap(Math.Max(1 , (int)((double)srcBmp.Width * (double)numericUpDownSize.Value / 100.0 + 0.5)) ,
+				Math.Max(1 , (int)((double)srcBmp.Height * (double)numericUpDownSize.Value / 100.0 + 0.5)));
 			Graphics g = Graphics.FromImage(resizedBmp);
 			g.InterpolationMode =
 				System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 			g.DrawImage(srcBmp , 0 , 0 , resizedBmp.Width , resizedBmp.Height);
+			g.Dispose();
 
 			destBmp = new Bitmap(resizedBmp.Width , resizedBmp.Height);
+			if(grayBmp != null) grayBmp.Dispose();
 			grayBmp = new Bitmap(resizedBmp.Width , resizedBmp.Height);
+			if(gDestBmp != null) gDestBmp.Dispose();
 			gDestBmp = Graphics.FromImage(destBmp);
 
 			width = resizedBmp.Width;
@@ -552,10 +555,12 @@ namespace ColorTableConverter
 				gColorControl.DrawLine(linePen , x * 2 + 1 , 4 , x * 2 + 1 , 10);
 				gColorControl.DrawLine(linePen , x * 2 + 2 , 8 , x * 2 + 2 , 10);
 				gColorControl.FillRectangle(ColorControlPointColor , x * 2 - 4 , 13 , 9 ,9);
+				ColorControlPointColor.Dispose();
+				linePen.Dispose();
 
 				// 選択している点を囲む
 				if(i == selectedNumber){
-					gColorControl.DrawRectangle(new Pen(Color.Black), x * 2 - 5 , 12 , 10 , 10);
+					gColorControl.DrawRectangle(Pens.Black, x * 2 - 5 , 12 , 10 , 10);
 				}
 			}
 			pictureBoxColorControl.Image = bmpColorControl;
@@ -609,8 +614,10 @@ namespace ColorTableConverter
 			// ColorTableの表示
 			gColorTable.FillRectangle(Brushes.White , 0 , 0 , 512 , 16);
 			for(int i = 0 ; i < 256 ; i++){
-				gColorTable.DrawLine(new Pen(color[i]) , i * 2 , 0 , i * 2 , 24);
-				gColorTable.DrawLine(new Pen(color[i]) , i * 2 + 1 , 0 , i * 2 + 1 , 24);
+				Pen pen = new Pen(color[i]);
+				gColorTable.DrawLine(pen , i * 2 , 0 , i * 2 , 24);
+				gColorTable.DrawLine(pen , i * 2 + 1 , 0 , i * 2 + 1 , 24);
+				pen.Dispose();
 			}
 			pictureBoxColorTable.Image = bmpColorTable;
 		}
@@ -635,6 +642,7 @@ namespace ColorTableConverter
 					// The remap only replaces exact matches with the OldColor entries, so grayBmp
 					// must contain pure gray pixels for the colours to change.
 					gDestBmp.DrawImage(grayBmp , rect, 0, 0, rect.Width, rect.Height, GraphicsUnit.Pixel, imageAtt);
+					imageAtt.Dispose();
 
 					formMain.pictureBoxImage.Image = destBmp;
 				}
@@ -650,13 +658,15 @@ namespace ColorTableConverter
 				for(int i = 0 ; i < 256 ; i++){
 					// Each histogram column is coloured with its table colour and drawn two pixels
 					// wide, matching the bar below.
-					gHistogram.DrawLine(new Pen(color[i]) , i * 2 + 0 , histogramHeight[i] , i * 2 + 0 , 100);
-					gHistogram.DrawLine(new Pen(color[i]) , i * 2 + 1 , histogramHeight[i] , i * 2 + 1 , 100);
+					Pen pen = new Pen(color[i]);
+					gHistogram.DrawLine(pen , i * 2 + 0 , histogramHeight[i] , i * 2 + 0 , 100);
+					gHistogram.DrawLine(pen , i * 2 + 1 , histogramHeight[i] , i * 2 + 1 , 100);
+					pen.Dispose();
 				}
 				// The gray lines mark the first and last control points, which bound the displayed
 				// range.
-				gHistogram.DrawLine(new Pen(Color.Gray) , ((ColorControlPoint)al[0]).x * 2 , 0 , ((ColorControlPoint)al[0]).x * 2 , 100);
-				gHistogram.DrawLine(new Pen(Color.Gray) , ((ColorControlPoint)al[al.Count - 1]).x * 2 , 0 , ((ColorControlPoint)al[al.Count - 1]).x * 2 , 100);
+				gHistogram.DrawLine(Pens.Gray , ((ColorControlPoint)al[0]).x * 2 , 0 , ((ColorControlPoint)al[0]).x * 2 , 100);
+				gHistogram.DrawLine(Pens.Gray , ((ColorControlPoint)al[al.Count - 1]).x * 2 , 0 , ((ColorControlPoint)al[al.Count - 1]).x * 2 , 100);
 				pictureBoxHistogram.Image = bmpHistogram;
 			}
 		}

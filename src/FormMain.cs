@@ -314,18 +314,18 @@ namespace ColorTableConverter{
                 //OKボタンがクリックされたとき
                 try {
                     fileNamePicture = ofd.FileName;   // ファイル名取得
-                    FileStream stmRead = new FileStream( fileNamePicture, FileMode.Open, FileAccess.ReadWrite );
-                    srcBmp  = new Bitmap( stmRead );
-                    // The source format is kept so that overwrite saving writes the file back in
-                    // the format it was read in.
-                    imageFormat = srcBmp.RawFormat;
-                    // The copy has to be made before srcBmp is disposed and the stream is closed.
-                    // A Bitmap built from a stream needs that stream to stay open for the bitmap's
-                    // whole life. The copy does not depend on the stream, so the file can be
-                    // closed.
-                    formColor.srcBmp = new Bitmap( srcBmp );
-                    srcBmp.Dispose();
-                    stmRead.Close();
+                    using( FileStream stmRead = new FileStream( fileNamePicture, FileMode.Open, FileAccess.Read ) ) {
+                        srcBmp  = new Bitmap( stmRead );
+                        // The source format is kept so that overwrite saving writes the file back in
+                        // the format it was read in.
+                        imageFormat = srcBmp.RawFormat;
+                        // The copy has to be made before srcBmp is disposed and the stream is closed.
+                        // A Bitmap built from a stream needs that stream to stay open for the bitmap's
+                        // whole life. The copy does not depend on the stream, so the file can be
+                        // closed.
+                        formColor.srcBmp = new Bitmap( srcBmp );
+                        srcBmp.Dispose();
+                    }
 
                     // 原画像の最大輝度，最小輝度を求める
                     formColor.SetBrightness();                    
@@ -357,17 +357,17 @@ namespace ColorTableConverter{
                 // PNG やらは知らない
                 try {
                     fileNamePicture = sfd.FileName;
-                    FileStream stmWrite = new FileStream( fileNamePicture, FileMode.Create, FileAccess.ReadWrite );
+                    using( FileStream stmWrite = new FileStream( fileNamePicture, FileMode.Create, FileAccess.ReadWrite ) ) {
 
-                    // FilterIndex counts from 1 and follows the order of the entries in Filter. If
-                    // the filter list changes, this mapping must change with it.
-                    if     ( sfd.FilterIndex == 1 ) pictureBoxImage.Image.Save( stmWrite, ImageFormat.Bmp );
-                    else if( sfd.FilterIndex == 2 ) pictureBoxImage.Image.Save( stmWrite, ImageFormat.Jpeg );
-                    else if( sfd.FilterIndex == 3 ) pictureBoxImage.Image.Save( stmWrite, ImageFormat.Gif );
-                    else if( sfd.FilterIndex == 4 ) pictureBoxImage.Image.Save( stmWrite, ImageFormat.Tiff );
+                        // FilterIndex counts from 1 and follows the order of the entries in Filter. If
+                        // the filter list changes, this mapping must change with it.
+                        if     ( sfd.FilterIndex == 1 ) pictureBoxImage.Image.Save( stmWrite, ImageFormat.Bmp );
+                        else if( sfd.FilterIndex == 2 ) pictureBoxImage.Image.Save( stmWrite, ImageFormat.Jpeg );
+                        else if( sfd.FilterIndex == 3 ) pictureBoxImage.Image.Save( stmWrite, ImageFormat.Gif );
+                        else if( sfd.FilterIndex == 4 ) pictureBoxImage.Image.Save( stmWrite, ImageFormat.Tiff );
 
-                    stmWrite.Flush();
-                    stmWrite.Close();
+                        stmWrite.Flush();
+                    }
                 }
                 catch { MessageBox.Show("画像を保存できません"); }
             }
@@ -379,14 +379,14 @@ namespace ColorTableConverter{
                 // With no known picture file name, overwrite saving does nothing and shows no
                 // message.
                 if( fileNamePicture != "" && fileNamePicture != null ) {
-                    FileStream stmWrite = new FileStream( fileNamePicture, FileMode.Create, FileAccess.ReadWrite );
+                    using( FileStream stmWrite = new FileStream( fileNamePicture, FileMode.Create, FileAccess.ReadWrite ) ) {
 
-                    // This writes the displayed result, not the original image, using the format
-                    // recorded when the image was opened.
-                    pictureBoxImage.Image.Save( stmWrite, imageFormat );
+                        // This writes the displayed result, not the original image, using the format
+                        // recorded when the image was opened.
+                        pictureBoxImage.Image.Save( stmWrite, imageFormat );
 
-                    stmWrite.Flush();
-                    stmWrite.Close();
+                        stmWrite.Flush();
+                    }
                 }
             }
             catch { MessageBox.Show("画像を保存できません"); }
@@ -411,14 +411,14 @@ namespace ColorTableConverter{
             try {
                 // Any failure while opening or decoding the dropped file is caught below and
                 // reported with a message box.
-                FileStream stmRead = new FileStream( fpath[0], FileMode.Open, FileAccess.ReadWrite );
-                srcBmp  = new Bitmap( stmRead );
-                imageFormat = srcBmp.RawFormat;
-                // The same order applies here: copy the bitmap first, then dispose it and close
-                // the stream.
-                formColor.srcBmp = new Bitmap( srcBmp );
-                srcBmp.Dispose();
-                stmRead.Close();
+                using( FileStream stmRead = new FileStream( fpath[0], FileMode.Open, FileAccess.Read ) ) {
+                    srcBmp  = new Bitmap( stmRead );
+                    imageFormat = srcBmp.RawFormat;
+                    // The same order applies here: copy the bitmap first, then dispose it and close
+                    // the stream.
+                    formColor.srcBmp = new Bitmap( srcBmp );
+                    srcBmp.Dispose();
+                }
 
                 // 原画像の最大輝度，最小輝度を求める
                 formColor.SetBrightness();                    
@@ -445,10 +445,10 @@ namespace ColorTableConverter{
   
                 try {
                     XmlSerializer serializer = new XmlSerializer(typeof(ColorControlPoint[]));
-                    FileStream fs = new FileStream(fileNameColorTable, FileMode.Open, FileAccess.ReadWrite);
-                    
-                    ColorControlPoint[] viewList = (ColorControlPoint[])serializer.Deserialize(fs);
-                    fs.Close();
+                    ColorControlPoint[] viewList;
+                    using(FileStream fs = new FileStream(fileNameColorTable, FileMode.Open, FileAccess.Read)) {
+                        viewList = (ColorControlPoint[])serializer.Deserialize(fs);
+                    }
 
                     // Array から ArrayList に変換する
                     formColor.al.Clear();

@@ -24,7 +24,8 @@ namespace ColorTableConverter.Tests
 		[Test]
 		public void ReadShowsPictureInTableColours()
 		{
-			Open();
+			string name = Ramp();
+			using(ReadOnly(name)) Menu(name, 0, "ファイル", "画像", "読み込み");
 			AreSame(Color.Blue, Shown(main, 51, 1));
 			AreSame(Color.Yellow, Shown(main, 153, 1));
 
@@ -36,11 +37,13 @@ namespace ColorTableConverter.Tests
 		[Test]
 		public void DroppedFileIsShown()
 		{
-			DragEventArgs e = new DragEventArgs(new DataObject(DataFormats.FileDrop, new string[] { Ramp() }),
+			string name = Ramp();
+			DragEventArgs e = new DragEventArgs(new DataObject(DataFormats.FileDrop, new string[] { name }),
 				0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
 			Raise(main, "OnDragEnter", e);
 			Assert.AreEqual(DragDropEffects.Copy, e.Effect);
-			Raise(main, "OnDragDrop", e);
+			using(ReadOnly(name))
+				CollectionAssert.IsEmpty(Answer(null, 0, delegate { Raise(main, "OnDragDrop", e); }));
 			AreSame(Color.Blue, Shown(main, 51, 1));
 
 			DragEventArgs text = new DragEventArgs(new DataObject(DataFormats.Text, "text"),

@@ -39,7 +39,7 @@ namespace ColorTableConverter.Tests
 				new ColorControlPoint(100f, Color.FromArgb(10, 20, 30)) };
 			using(FileStream fs = File.Create(ctb))
 				new XmlSerializer(typeof(ColorControlPoint[])).Serialize(fs, hand);
-			Menu(ctb, 0, "ファイル", "カラーテーブル", "読み込み");
+			using(ReadOnly(ctb)) Menu(ctb, 0, "ファイル", "カラーテーブル", "読み込み");
 			Assert.AreEqual(3, color.al.Count);
 			Assert.AreEqual(100f, Point(1).x);
 			AreSame(Color.FromArgb(10, 20, 30), Point(1).c);

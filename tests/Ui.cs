@@ -113,6 +113,13 @@ namespace ColorTableConverter.Tests
 			return name;
 		}
 
+		// Marks the file read-only and keeps it open for reading, as root may still write to it.
+		protected static FileStream ReadOnly(string name)
+		{
+			File.SetAttributes(name, FileAttributes.ReadOnly);
+			return File.OpenRead(name);
+		}
+
 		protected static Color Shown(FormMain f, int x, int y)
 		{
 			return ((Bitmap)f.pictureBoxImage.Image).GetPixel(x, y);
