@@ -162,7 +162,7 @@ namespace ColorTableConverter
 			this.checkBoxGaussianFilter.Size = new System.Drawing.Size(108, 16);
 			this.checkBoxGaussianFilter.TabIndex = 9;
 			this.checkBoxGaussianFilter.Text = "ガウシアンフィルタ";
-			this.checkBoxGaussianFilter.CheckedChanged += new System.EventHandler(this.checkBoxNoiseReduction_CheckedChanged);
+			this.checkBoxGaussianFilter.CheckedChanged += new System.EventHandler(this.checkBoxGaussianFilter_CheckedChanged);
 			// 
 			// numericUpDownArea
 			// 
@@ -182,7 +182,7 @@ namespace ColorTableConverter
 																			0,
 																			0,
 																			0});
-			this.numericUpDownArea.ValueChanged += new System.EventHandler(this.numericUpDownFirstNeighbor_ValueChanged);
+			this.numericUpDownArea.ValueChanged += new System.EventHandler(this.numericUpDownArea_ValueChanged);
 			// 
 			// numericUpDownSigma
 			// 
@@ -207,7 +207,7 @@ namespace ColorTableConverter
 																			 0,
 																			 0,
 																			 0});
-			this.numericUpDownSigma.ValueChanged += new System.EventHandler(this.numericUpDownSecondNeighbor_ValueChanged);
+			this.numericUpDownSigma.ValueChanged += new System.EventHandler(this.numericUpDownSigma_ValueChanged);
 			// 
 			// numericUpDownSize
 			// 
@@ -676,7 +676,7 @@ namespace ColorTableConverter
 			draw();
 		}
 
-		private void checkBoxNoiseReduction_CheckedChanged(object sender, System.EventArgs e)
+		private void checkBoxGaussianFilter_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if(checkBoxGaussianFilter.Checked == true){
 				label1.Enabled = true;
@@ -697,7 +697,7 @@ namespace ColorTableConverter
 			draw();
 		}
 
-		private void numericUpDownFirstNeighbor_ValueChanged(object sender, System.EventArgs e)
+		private void numericUpDownArea_ValueChanged(object sender, System.EventArgs e)
 		{
 			if(srcBmp != null){
 				bmpInitialize();
@@ -705,7 +705,7 @@ namespace ColorTableConverter
 			draw();
 		}
 
-		private void numericUpDownSecondNeighbor_ValueChanged(object sender, System.EventArgs e)
+		private void numericUpDownSigma_ValueChanged(object sender, System.EventArgs e)
 		{
 			if(srcBmp != null){
 				bmpInitialize();
