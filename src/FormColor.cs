@@ -380,8 +380,8 @@ namespace ColorTableConverter
 			progressBar1.Show();
 
 			// 明るさを取得
-			resizedBmp = new Bitmap(Math.Max(1 , (int)((double)srcBmp.Width * (double)numericUpDownSize.Value / 100.0 + 0.5)) ,
-				Math.Max(1 , (int)((double)srcBmp.Height * (double)numericUpDownSize.Value / 100.0 + 0.5)));
+			resizedBmp = new Bitmap(Math.Max(1 , (int)(srcBmp.Width * (double)numericUpDownSize.Value / 100.0 + 0.5)) ,
+				Math.Max(1 , (int)(srcBmp.Height * (double)numericUpDownSize.Value / 100.0 + 0.5)));
 			Graphics g = Graphics.FromImage(resizedBmp);
 			g.InterpolationMode =
 				System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
@@ -444,7 +444,7 @@ namespace ColorTableConverter
 				if(flag){
 					// A new point takes the colour the table already has at that index, so adding
 					// it does not change the gradient. Sorting puts it in order by position.
-					al.Add(new ColorControlPoint((float)x , color[x]));
+					al.Add(new ColorControlPoint(x , color[x]));
 					al.Sort();
 				}
 			}
@@ -508,11 +508,11 @@ namespace ColorTableConverter
 					// Points inside the range are rescaled toward the fixed end so their relative
 					// spacing is kept. For example, with xMin 0 and the dragged point moved from
 					// 102 to 51, a point at 51 moves to 51*51/102 = 25.5.
-					for(int i = 1 ; i < (int)selectedNumber ; i++){
-						((ColorControlPoint)al[i]).x = (float)xMin + ((float)((ColorControlPoint)al[i]).x - xMin) * (x - xMin) / (float)(selectedX - xMin);
+					for(int i = 1 ; i < selectedNumber ; i++){
+						((ColorControlPoint)al[i]).x = xMin + (((ColorControlPoint)al[i]).x - xMin) * (x - xMin) / (selectedX - xMin);
 					}
 					for(int i = selectedNumber + 1 ; i < al.Count - 1 ; i++){
-						((ColorControlPoint)al[i]).x = (float)xMax - (xMax - ((ColorControlPoint)al[i]).x) * (xMax - x) / (float)(xMax - selectedX);
+						((ColorControlPoint)al[i]).x = xMax - (xMax - ((ColorControlPoint)al[i]).x) * (xMax - x) / (xMax - selectedX);
 					}
 					// The next move event scales from this new position, so each move is applied
 					// relative to the previous one.
@@ -604,9 +604,9 @@ namespace ColorTableConverter
 						// example, from r=0 at 0 to r=255 at 51, entry 25 gets 255*25/51 = 125.0,
 						// which rounds to 125.
 						color[j] = Color.FromArgb(
-							(int)((double)(r1 * (x2 - j) + r2 * (j - x1)) / (double)(x2 - x1) + 0.5) , 
-							(int)((double)(g1 * (x2 - j) + g2 * (j - x1)) / (double)(x2 - x1) + 0.5) , 
-							(int)((double)(b1 * (x2 - j) + b2 * (j - x1)) / (double)(x2 - x1) + 0.5));
+							(int)((double)(r1 * (x2 - j) + r2 * (j - x1)) / (x2 - x1) + 0.5) , 
+							(int)((double)(g1 * (x2 - j) + g2 * (j - x1)) / (x2 - x1) + 0.5) , 
+							(int)((double)(b1 * (x2 - j) + b2 * (j - x1)) / (x2 - x1) + 0.5));
 					}
 				}
 			}
@@ -773,11 +773,11 @@ namespace ColorTableConverter
 						}
 						selectedNumber = al.Count - 1;
 					}
-					for(int i = 1 ; i < (int)selectedNumber ; i++){
-						((ColorControlPoint)al[i]).x = (float)xMin + ((float)((ColorControlPoint)al[i]).x - xMin) * (x - xMin) / (float)(selectedX - xMin);
+					for(int i = 1 ; i < selectedNumber ; i++){
+						((ColorControlPoint)al[i]).x = xMin + (((ColorControlPoint)al[i]).x - xMin) * (x - xMin) / (selectedX - xMin);
 					}
 					for(int i = selectedNumber + 1 ; i < al.Count - 1 ; i++){
-						((ColorControlPoint)al[i]).x = (float)xMax - (xMax - ((ColorControlPoint)al[i]).x) * (xMax - x) / (float)(xMax - selectedX);
+						((ColorControlPoint)al[i]).x = xMax - (xMax - ((ColorControlPoint)al[i]).x) * (xMax - x) / (xMax - selectedX);
 					}
 					selectedX = x;
 				}

@@ -66,7 +66,7 @@ namespace ColorTableConverter
 				// The Y axis points down, so the bar top is 100 minus the scaled height.
 				// The most frequent value reaches the top (0) and a count of 0 stays at
 				// the bottom (100).
-				histogramHeight[i] = (1f - ((float)alfa[i] / (float)maxValue)) * 100f;
+				histogramHeight[i] = (1f - ((float)alfa[i] / maxValue)) * 100f;
 			}
 		}
 	}
