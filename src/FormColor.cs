@@ -404,8 +404,7 @@ namespace ColorTableConverter
 					// the table index.
 					z[x , y] = resizedBmp.GetPixel(x , y).GetBrightness() * 255;
 				}
-				// The progress bar Maximum is 1000, so the column fraction is scaled by 1000.
-				progressBar1.Value = (int)(1000f * x / width);
+				progressBar1.Value = (int)((float)progressBar1.Maximum * x / width);
 			}
 		}
 

@@ -41,7 +41,7 @@ namespace ColorTableConverter
 					grayBmp.SetPixel(x , y , Color.FromArgb(v , v , v));
 					alfa[v]++;
 				}
-				progressBar1.Value = (int)(1000f * x / width);
+				progressBar1.Value = (int)((float)progressBar1.Maximum * x / width);
 			}
 			progressBar1.Hide();
 
